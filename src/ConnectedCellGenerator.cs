@@ -279,10 +279,15 @@ sealed class ConnectedCellGenerator : IFractureGenerator {
       this.parentList[index] = item;
       return;
     }
-    // Item is already assigned! If the new assignment is older than the current parent, take it.
+    // Item is already assigned! The older of the two parents is taken, and the other is linked to
+    // it, so the trees that meet here stay joined.
     int existent = this.Parent(index);
     if (item < existent) {
       this.parentList[index] = item;
+      this.Parent(existent, item);
+    }
+    else if (existent < item) {
+      this.Parent(item, existent);
     }
   }
 

@@ -121,17 +121,17 @@ sealed class ParticleSplatterThread : SyncedThread {
     float drag = -0.6f * particle.dragCoefficient / 100f;
     // Squaring loses the sign of the velocity, so each axis is flipped below when the velocity is
     // negative.
-    float dragX = particle.vx * particle.vx * drag;
-    float dragY = particle.vy * particle.vy * drag;
-    float dragZ = particle.vz * particle.vz * drag;
+    float dragX = particle.velocityX * particle.velocityX * drag;
+    float dragY = particle.velocityY * particle.velocityY * drag;
+    float dragZ = particle.velocityZ * particle.velocityZ * drag;
     // Update drag sign for each axis
-    if (particle.vx < 0) {
+    if (particle.velocityX < 0) {
       dragX = -dragX;
     }
-    if (particle.vy < 0) {
+    if (particle.velocityY < 0) {
       dragY = -dragY;
     }
-    if (particle.vz < 0) {
+    if (particle.velocityZ < 0) {
       dragZ = -dragZ;
     }
 
@@ -141,29 +141,29 @@ sealed class ParticleSplatterThread : SyncedThread {
     // Compute the next theoretical position of the particle based on air resistance and stuff
 
     // 1st factor - Initial velocity
-    pos.x2 = pos.x1 + particle.vx * deltaTime;
+    pos.x2 = pos.x1 + particle.velocityX * deltaTime;
     // Position uses last cycle's acceleration: x2 = x1 + v*dt + 0.5*a*dt^2, e.g. v=2, a=-10,
     // dt=0.1 gives a change of 0.2-0.05 = 0.15.
-    pos.y2 = pos.y1 + particle.vy * deltaTime;
-    pos.z2 = pos.z1 + particle.vz * deltaTime;
+    pos.y2 = pos.y1 + particle.velocityY * deltaTime;
+    pos.z2 = pos.z1 + particle.velocityZ * deltaTime;
 
     // 2nd factor - Initial acceleration
-    pos.x2 += deltaTimeSquared * particle.ax;
-    pos.y2 += deltaTimeSquared * particle.ay;
-    pos.z2 += deltaTimeSquared * particle.az;
+    pos.x2 += deltaTimeSquared * particle.accelerationX;
+    pos.y2 += deltaTimeSquared * particle.accelerationY;
+    pos.z2 += deltaTimeSquared * particle.accelerationZ;
 
     // Calculate next velocity
     // 3rd factor - Rate of change in motion
-    particle.vx += 0.5f * ((dragX / particle.mass) + particle.ax) * deltaTime;
+    particle.velocityX += 0.5f * ((dragX / particle.mass) + particle.accelerationX) * deltaTime;
     // The velocity adds half of (new force/mass + old acceleration) times dt; the stored
     // acceleration is replaced right after for the next cycle.
-    particle.vy += 0.5f * ((dragY / particle.mass) + particle.ay) * deltaTime;
-    particle.vz += 0.5f * ((dragZ / particle.mass) + particle.az) * deltaTime;
+    particle.velocityY += 0.5f * ((dragY / particle.mass) + particle.accelerationY) * deltaTime;
+    particle.velocityZ += 0.5f * ((dragZ / particle.mass) + particle.accelerationZ) * deltaTime;
 
-    // Gravity was folded into dragY before the division by mass, so ay is (drag - mass*9.8)/mass.
-    particle.ax = dragX / particle.mass;
-    particle.ay = dragY / particle.mass;
-    particle.az = dragZ / particle.mass;
+    // Gravity was folded into dragY before the division by mass, so accelerationY is (drag - mass*9.8)/mass.
+    particle.accelerationX = dragX / particle.mass;
+    particle.accelerationY = dragY / particle.mass;
+    particle.accelerationZ = dragZ / particle.mass;
 
     // Check for collision
     float hitDistance;
@@ -189,7 +189,7 @@ sealed class ParticleSplatterThread : SyncedThread {
       }
       else {
         // Simulate bounce
-        Vector3 vel = Vector3.Reflect(particle.Velocity, hitNormal);
+        Vector3 vel = Vector3.Reflect(particle.GetVelocity(), hitNormal);
         // Bounce specific effect
         vel *= 0.5f;
 
@@ -201,13 +201,13 @@ sealed class ParticleSplatterThread : SyncedThread {
           pos.y2 += vel.y * deltaTime;
           pos.z2 += vel.z * deltaTime;
           particle.isStatic = true;
-          particle.vz = particle.vy = particle.vx = 0;
+          particle.velocityZ = particle.velocityY = particle.velocityX = 0;
         }
         else {
           // Fast bounces keep 0.5 * 0.95 = 47.5% of the reflected speed.
-          particle.vx = vel.x * 0.95f;
-          particle.vy = vel.y * 0.95f;
-          particle.vz = vel.z * 0.95f;
+          particle.velocityX = vel.x * 0.95f;
+          particle.velocityY = vel.y * 0.95f;
+          particle.velocityZ = vel.z * 0.95f;
         }
       }
     }

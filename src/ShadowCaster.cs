@@ -65,7 +65,8 @@ public static class ShadowCaster
     private static void ComputeOctant(Func<int, int, bool> isOpaque, Action<int, int> setFoV, int r)
     {
         var rows = new Queue<ScanRow>();
-        rows.Enqueue(new ScanRow(0, new Slope(1, 0), new Slope(1, 1)));
+        // The row is scanned from its start slope down to its end slope, so the start is the steeper.
+        rows.Enqueue(new ScanRow(0, new Slope(1, 1), new Slope(1, 0)));
         while (rows.Count != 0)
         {
             var current = rows.Dequeue();
@@ -141,7 +142,7 @@ public static class ShadowCaster
                 {
                     if (prev != true)
                     {
-                        rowsToProcess.Enqueue(new ScanRow(depth + 1, new Slope((depth * 2) - 1, (x * 2) + 1), startSlope));
+                        rowsToProcess.Enqueue(new ScanRow(depth + 1, startSlope, new Slope((depth * 2) - 1, (x * 2) + 1)));
                     }
                 }
                 else
@@ -158,7 +159,7 @@ public static class ShadowCaster
 
         if (prev != null && prev != true)
         {
-            rowsToProcess.Enqueue(new ScanRow(depth + 1, endSlope, startSlope));
+            rowsToProcess.Enqueue(new ScanRow(depth + 1, startSlope, endSlope));
         }
     }
 

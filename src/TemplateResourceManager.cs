@@ -192,10 +192,10 @@ public class TemplateResourceManager : MonoBehaviour
     {
         return delegate (int x, int y, int z, int dx, int dz, float ox, float oy, float oz, VoxelResource resource)
             {
-                // Quarter turn: cell (x,z) goes to (dx-z-1, x) and the in-cell offset (ox,oz) goes
-                // to (-oz, ox). The sizes are passed on swapped. Example with dx=4: (3,0) goes to
-                // (3,3).
-                return a(dx - z - 1, y, x, dz, dx, -oz, oy, ox, resource);
+                // Quarter turn: cell (x,z) goes to (dz-z-1, x), inside the turned dz x dx footprint,
+                // and the in-cell offset (ox,oz) goes to (-oz, ox). The sizes are passed on swapped.
+                // Example with dz=4: (3,0) goes to (3,3).
+                return a(dz - z - 1, y, x, dz, dx, -oz, oy, ox, resource);
             };
     }
 
