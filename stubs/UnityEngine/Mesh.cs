@@ -18,14 +18,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Appends every instance's vertices, colours and triangles (indices shifted) to this mesh.
-        /// The stand-in keeps one sub-mesh and applies no matrices.
+        /// As in the engine, the mesh becomes the combination: every instance's vertices, colours and
+        /// triangles (indices shifted) one after another. The stand-in keeps one sub-mesh and applies
+        /// no matrices.
         /// </summary>
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
-            var verts = new List<Vector3>(vertices);
-            var tris = new List<int>(triangles);
-            var colors = new List<Color32>(colors32);
+            var verts = new List<Vector3>();
+            var tris = new List<int>();
+            var colors = new List<Color32>();
             foreach (var instance in combine)
             {
                 var shift = verts.Count;
