@@ -41,6 +41,8 @@ public class TemplateTests
                         continue;
                     count++;
                     Assert.Equal((TileFacing)(rotate + 1), cell[0].resource.facing);
+                    Assert.Equal(rotate % 2 == 0 ? 4 : 1, cell[0].resource.voxelData.Dz);
+                    Assert.Same(map[3, 0, 5][0].resource, cell[0].resource);
                     Assert.Equal(fence.cells[0].tiles[0].groupId, cell[0].groupId);
                     Assert.NotEqual(0, cell[0].groupId);
                 }

@@ -32,8 +32,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 
-        public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-
         public static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -42,10 +40,8 @@ namespace UnityEngine
         /// <summary>Mirrors the direction off the plane with the given normal.</summary>
         public static Vector3 Reflect(Vector3 direction, Vector3 normal)
         {
-            return direction - normal * (2 * Dot(direction, normal));
+            return direction - normal * (2 * (direction.x * normal.x + direction.y * normal.y + direction.z * normal.z));
         }
-
-        public override string ToString() { return string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z); }
     }
 
     public struct Vector2
