@@ -90,6 +90,7 @@ namespace TileEngine.TileMap
                 if (value == 0)
                     return;
 
+                var color = HelperFunctions.IntToColor(value);
                 foreach (var d in Directions)
                 {
                     int nx = x + d[0], ny = y + d[1], nz = z + d[2];
@@ -106,7 +107,7 @@ namespace TileEngine.TileMap
                         corner[(axis + 1) % 3] += k == 1 || k == 2 ? 1 : 0;
                         corner[(axis + 2) % 3] += k >= 2 ? 1 : 0;
                         vertices.Add(origin + new Vector3(corner[0], corner[1], corner[2]) * unit);
-                        colors.Add(HelperFunctions.IntToColor(value));
+                        colors.Add(color);
                     }
 
                     triangles.AddRange(new[] { first, first + 1, first + 2, first, first + 2, first + 3 });
