@@ -228,8 +228,8 @@ sealed class ParticleSplatterThread : SyncedThread {
       particle.isAlive = false;
     }
 
-    // Alpha is forced to zero on every drawn particle.
-    particle.color.a = 0;
+    // Alpha is forced to opaque on every drawn particle.
+    particle.color.a = 255;
 
     // Count particles
     if (particle.isSplatter) {

@@ -144,7 +144,8 @@ public class TemplateResourceManager : MonoBehaviour
                         if (tileFacing == TileFacing.None)
                         {
                             res = voxelResourceManager.GetResource(info.tile, tileFacing, info.mirror, true, info.resourceFacing, info.resourceScale);
-                            tileFacing = res.facing;
+                            if (res != null)
+                                tileFacing = res.facing;
                         }
 
                         // Facings are treated as 1..4 and shifted cyclically. Example: facing 4

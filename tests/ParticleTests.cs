@@ -118,6 +118,7 @@ public class ParticleTests
         thread.Stop();
         Assert.Equal(12, thread.OutputMesh.vertices.Length);
         Assert.Equal(18, thread.OutputMesh.triangles.Length);
+        Assert.All(thread.OutputMesh.colors32, c => Assert.Equal(255, c.a));
         var quad = thread.OutputMesh.vertices.Take(4).ToArray();
         Assert.Equal(0.2f, (quad[1] - quad[0]).magnitude, 4);
     }

@@ -48,6 +48,13 @@ public class TemplateTests
                 }
             Assert.Equal(fence.dx * fence.dz, count);
         }
+
+        var unknown = new TemplateAsset();
+        unknown.InitializeNew();
+        unknown.cells[0].AddTile("Castle", TileFacing.None, 1, TileMirror.None, TileFacing.North, 1);
+        var empty = new Map(12, 5, 12);
+        Assert.Contains("Template Castle was not found", Scene.Errors(() => templates.CopyToMap(empty, unknown, 0, Vector3.zero)));
+        Assert.Equal(0, empty[0, 0, 0].TileCount);
     }
 
     [Fact]

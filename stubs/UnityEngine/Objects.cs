@@ -22,6 +22,11 @@ namespace UnityEngine
             copy.SetActive(gameObject.activeSelf);
             return copy;
         }
+
+        /// <summary>The engine frees the object's native memory; the stand-in holds none.</summary>
+        public static void Destroy(Object obj)
+        {
+        }
     }
 
     public class Transform

@@ -185,7 +185,7 @@ namespace TileEngine.Batching
         }
 
         /// <summary>
-        /// Unlike ClearMesh, the mesh is dropped here, not returned to the pool.
+        /// Unlike ClearMesh, the mesh is destroyed here, not returned to the pool.
         /// </summary>
         internal void Release()
         {
@@ -193,6 +193,7 @@ namespace TileEngine.Batching
             physicsObjects = null;
             if (mesh != null)
             {
+                Object.Destroy(mesh);
                 mesh = null;
             }
         }
