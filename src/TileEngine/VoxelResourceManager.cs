@@ -41,8 +41,9 @@ namespace TileEngine
 
             var ownFacing = resourceFacing.GetValueOrDefault() != TileFacing.None ? resourceFacing.Value : asset.facing;
             var color = asset.color;
+            var value = HelperFunctions.ColorToInt(ref color);
             VoxelData voxels = new ModifiedVoxelData(asset.dx, asset.dy, asset.dz);
-            voxels.bounds.ForEach((x, y, z) => voxels.SetData(x, y, z, HelperFunctions.ColorToInt(ref color)));
+            voxels.bounds.ForEach((x, y, z) => voxels.SetData(x, y, z, value));
             if (facing != TileFacing.None && ownFacing != TileFacing.None)
             {
                 for (var turns = ((int)facing - (int)ownFacing + 4) % 4; turns > 0; turns--)
