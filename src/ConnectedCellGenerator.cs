@@ -18,30 +18,30 @@ sealed class ConnectedCellGenerator : IFractureGenerator {
   private Dictionary<int, int> parentList;
   private Dictionary<int, CellInfo> indexer;
   private List<CellInfo> validItems;
-  private IntRect sansModel;
+  private IntRect enclosedBounds;
 
   /* Masking */
   private int nextItem;
   private int[] mask; // Mask data
-  private int dim;
-  private int kim; // Dimensions of our lookup mask
-  private int lim;
+  private int maskWidth;
+  private int maskHeight; // Dimensions of our lookup mask
+  private int maskDepth;
 
-  private int dx, dy;
+  private int yStride, zStride;
 
   public ConnectedCellGenerator(FracturedModelManager fractureManager, int width, int height, int depth) {
     this.fractureManager = fractureManager;
 
     // One voxel of padding on each side lets lookups at -1 read an empty slot without bounds
     // checks.
-    this.dim = width + 2;
-    this.kim = height + 2;
-    this.lim = depth + 2;
+    this.maskWidth = width + 2;
+    this.maskHeight = height + 2;
+    this.maskDepth = depth + 2;
 
-    this.mask = new int[dim * kim * lim];
+    this.mask = new int[maskWidth * maskHeight * maskDepth];
     // We use absolute offsets here because we lookup the indexes one voxel at a time through the mask
-    this.dx = dim;
-    this.dy = dim * kim;
+    this.yStride = maskWidth;
+    this.zStride = maskWidth * maskHeight;
 
     parentList = new Dictionary<int, int>();
     indexer = new Dictionary<int, CellInfo>();
@@ -60,15 +60,15 @@ sealed class ConnectedCellGenerator : IFractureGenerator {
   private int ParentIndex(int x, int y, int z) {
     // An index shift of +1 per axis maps coordinates -1..n into the padded array; a zero entry
     // means empty.
-    return this.mask[(x + 1) + ((y + 1) * this.dx) + ((z + 1) * this.dy)];
+    return this.mask[(x + 1) + ((y + 1) * this.yStride) + ((z + 1) * this.zStride)];
   }
 
   /* Sets the parent mapping and also expands bounds */
   private void Parent(int x, int y, int z, int item) {
     this.mask[
       (x + 1) +
-      ((y + 1) * this.dx) +
-      ((z + 1) * this.dy)
+      ((y + 1) * this.yStride) +
+      ((z + 1) * this.zStride)
     ] = item;
 
     IntRect bounds = indexer[item].Bounds;
@@ -179,7 +179,7 @@ sealed class ConnectedCellGenerator : IFractureGenerator {
     }
 
     // Nothing is grounded
-    if (this.sansModel == null) {
+    if (this.enclosedBounds == null) {
       // Remove block from the world
       resource.Destroyed();
       resource.cell.chunk.dirty = true;
@@ -190,7 +190,7 @@ sealed class ConnectedCellGenerator : IFractureGenerator {
     data.Clear();
 
     // Only voxels whose cluster reaches y = 0 are kept in the rewritten model.
-    data.reducedData = RLEVoxelData.Create(voxels, this.sansModel, (x, y, z) =>
+    data.reducedData = RLEVoxelData.Create(voxels, this.enclosedBounds, (x, y, z) =>
       this.indexer[this.GetLabel(x, y, z)].Enclosed // Grounded voxels stay with the model
     );
   }
@@ -232,16 +232,16 @@ sealed class ConnectedCellGenerator : IFractureGenerator {
     }
 
     validItems = new List<CellInfo>();
-    this.sansModel = null;
+    this.enclosedBounds = null;
     // Only roots, labels that map to themselves, become fragments; all grounded roots merge into
     // one kept region.
     foreach (var fragment in this.parentList.Where(z => z.Key == z.Value)) {
       var item = this.indexer[fragment.Key];
       if (item.Enclosed) {
-        if (this.sansModel == null)
-          this.sansModel = item.Bounds.Clone();
+        if (this.enclosedBounds == null)
+          this.enclosedBounds = item.Bounds.Clone();
         else
-          this.sansModel.Combine(item.Bounds);
+          this.enclosedBounds.Combine(item.Bounds);
         continue;
       }
       validItems.Add(item);
