@@ -17,8 +17,6 @@ static class FractureCellBuilder {
     IntRect joint = sourceBounds.Clone();
     joint.Clip(voxels.bounds);
 
-    Vector3 half = Vector3.zero;
-
     int[] spots = new int[fracture.Cells];
 
     // Find centers of each cell and calculate a bounding box for each cell.

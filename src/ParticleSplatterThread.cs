@@ -33,10 +33,10 @@ sealed class ParticleSplatterThread : SyncedThread {
   /// Capacity must be at least 1, otherwise EmitParticle indexes an empty array and the modulo
   /// divides by zero.
   /// </summary>
-  public ParticleSplatterThread(Map namap, int capacity) {
+  public ParticleSplatterThread(Map map, int capacity) {
 
     particles = new Particle[capacity];
-    map = namap;
+    this.map = map;
 
     this.PendingModifications = new List<VoxelModification>();
 

@@ -40,12 +40,12 @@ public class PooledPrefab
         }
         else
         {
-            var inst2 = this.cleared.Pop();
+            inst = this.cleared.Pop();
             // Toggling off and on reruns OnDisable and OnEnable so the reused object can reset
             // itself.
-            inst2.SetActive(false);
-            inst2.SetActive(true);
-            return inst2;
+            inst.SetActive(false);
+            inst.SetActive(true);
+            return inst;
         }
     }
 

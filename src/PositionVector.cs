@@ -35,7 +35,7 @@ public struct PositionVector
     /// </summary>
     public float Magnitude()
     {
-        return (float)Mathf.Sqrt(this.SqrMagnitude());
+        return Mathf.Sqrt(this.SqrMagnitude());
     }
 
     /// <summary>
